@@ -117,9 +117,7 @@ namespace SyncCLI.App
             {
                 errorMessage = "File path is missing.";
             }
-            // File.Exists is also false for a blank path, so a missing path is reported with this
-            // message.
-            if (!System.IO.File.Exists(filePath))
+            else if (!System.IO.File.Exists(filePath))
             {
                 errorMessage = "File does not exist.";
             }

@@ -60,8 +60,6 @@ namespace SyncCLI.App
 
             if (runMode == "RealTime")
             {
-                // Only the real-time logger honours the debug flag. The batch logger is always
-                // created with false.
                 compositeLogger.AddLogger(loggingConfiguration.GetLogger(RunMode.RealTime, FileLoggerFactory.DebugOn));
                 var syncer = new RealTimeSourceSyncer(DataSource, compositeLogger, parametersProvider, 
                     System.Threading.Tasks.TaskScheduler.Current, clientInfoProvider, fileIO, clientFactory, sessionServiceSourceConfig);
@@ -69,7 +67,7 @@ namespace SyncCLI.App
             }
             else
             {
-                compositeLogger.AddLogger(loggingConfiguration.GetLogger(RunMode.Batch, false));
+                compositeLogger.AddLogger(loggingConfiguration.GetLogger(RunMode.Batch, FileLoggerFactory.DebugOn));
                 var syncer = new SourceSyncer(DataSource, compositeLogger, parametersProvider, 
                     System.Threading.Tasks.TaskScheduler.Current, clientInfoProvider, fileIO, clientFactory, sessionServiceSourceConfig);
                 // Only the batch syncer gets this handler, which ends the process with code 3
