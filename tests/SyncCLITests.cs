@@ -21,7 +21,11 @@ namespace SyncCLI.Tests
             }
         }
 
-        public void Dispose() => service.Kill();
+        public void Dispose()
+        {
+            service.Kill();
+            Directory.Delete(dir, true);
+        }
 
         [Fact]
         public void BatchSyncWritesTheSourceAndLogsIt()
@@ -84,9 +88,7 @@ namespace SyncCLI.Tests
             return (process.ExitCode, output, error.Result);
         }
 
-        private Process Start(string program, params string[] args)
-        {
-            return Process.Start(new ProcessStartInfo("dotnet", [AppContext.BaseDirectory + program + ".dll", .. args]) { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true });
-        }
+        private Process Start(string program, params string[] args) =>
+            Process.Start(new ProcessStartInfo("dotnet", [AppContext.BaseDirectory + program + ".dll", .. args]) { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true });
     }
 }

@@ -67,7 +67,7 @@ namespace Dorlavex.Sync.Client
         }
     }
 
-    /// <summary>Keeps a data source synced: fetches it every second, writes it when changed.</summary>
+    /// <summary>Keeps a data source synced, fetching it every second.</summary>
     public class RealTimeSourceSyncer(IDataSource dataSource, ILogger logger, IParametersProvider parametersProvider,
         TaskScheduler taskScheduler, EntryAssemblyClientInfoProvider clientInfoProvider, DataSourceFileIO fileIO,
         SyncApiClientFactory clientFactory, ServiceSourceConfig config)

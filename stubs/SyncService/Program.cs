@@ -1,4 +1,4 @@
-// A stand-in for the sync service, which can't be had here; its protocol is in the README.
+// A stand-in for the sync service, which can't be had here; see the README.
 using System.Text;
 
 var app = WebApplication.Create(args);
