@@ -11,7 +11,7 @@ namespace Dorlavex.Sync.Client.Program
     /// <summary>A connectivity test's status and failure message.</summary>
     public record TestResult(TestResultStatus Status, string ExceptionMessage = null);
 
-    /// <summary>Tests that the service answers a config's URL and credentials.</summary>
+    /// <summary>Tests the connection to a config's service.</summary>
     public static class ServiceConnectivity
     {
         public static TestResult TestServiceConnection(ServiceSourceConfig config)
@@ -32,6 +32,10 @@ namespace Dorlavex.Sync.Client.Program
     /// <summary>Names the client by its entry assembly.</summary>
     public class EntryAssemblyClientInfoProvider
     {
-        public string GetClientInfo() => $"{Assembly.GetEntryAssembly().GetName().Name} {Assembly.GetEntryAssembly().GetName().Version}";
+        public string GetClientInfo()
+        {
+            var name = Assembly.GetEntryAssembly().GetName();
+            return $"{name.Name} {name.Version}";
+        }
     }
 }
